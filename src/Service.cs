@@ -46,7 +46,7 @@ namespace Streaming
             WebOperationContext.Current.OutgoingResponse.ContentType = "image/jpeg";
             // The image is written only when the response is streamed, after this method returns,
             // so the JPEG encoding happens then rather than here.
-            return new AdapterStream(str => image.Save(str, ImageFormat.Jpeg));
+            return new AdapterStream(str => { using (image) image.Save(str, ImageFormat.Jpeg); });
         }
     }
 }
