@@ -26,13 +26,11 @@ namespace Streaming
             if (string.IsNullOrEmpty(keyword))
                 throw new WebProtocolException(HttpStatusCode.BadRequest);
 
-            var doc = new XDocument();
-
-            doc = XDocument.Load(System.Web.HttpContext.Current.Server.MapPath("~/Mapper.xml"));
+            var doc = XDocument.Load(System.Web.HttpContext.Current.Server.MapPath("~/Mapper.xml"));
 
             // The stored keyword is compared exactly against the lower-cased request, so mapping
             // entries must themselves be lower case; the first matching Map wins.
-            var mapper = (from map in doc.Document.Elements("Mapper").Elements("Map")
+            var mapper = (from map in doc.Elements("Mapper").Elements("Map")
                           where map.Attribute("Keyword").Value == keyword.ToLower()
                           select map.Attribute("Image").Value).FirstOrDefault();
 
