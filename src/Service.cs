@@ -30,16 +30,16 @@ namespace Streaming
 
             // The stored keyword is compared exactly against the lower-cased request, so mapping
             // entries must themselves be lower case; the first matching Map wins.
-            var mapper = (from map in doc.Elements("Mapper").Elements("Map")
-                          where map.Attribute("Keyword").Value == keyword.ToLower()
-                          select map.Attribute("Image").Value).FirstOrDefault();
+            var imagePath = (from map in doc.Elements("Mapper").Elements("Map")
+                             where map.Attribute("Keyword").Value == keyword.ToLower()
+                             select map.Attribute("Image").Value).FirstOrDefault();
 
             // An unmatched keyword, or a matching entry with an empty Image attribute, both give
             // 404.
-            if (string.IsNullOrEmpty(mapper))
+            if (string.IsNullOrEmpty(imagePath))
                 throw new WebProtocolException(HttpStatusCode.NotFound);
 
-            var image = Image.FromFile(System.Web.HttpContext.Current.Server.MapPath(mapper));
+            var image = Image.FromFile(System.Web.HttpContext.Current.Server.MapPath(imagePath));
 
             WebOperationContext.Current.OutgoingResponse.ContentType = "image/jpeg";
             // The image is written only when the response is streamed, after this method returns,
